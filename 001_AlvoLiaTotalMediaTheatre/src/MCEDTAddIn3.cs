@@ -4,7 +4,7 @@ using Microsoft.MediaCenter.AddIn;
 
 namespace AlvoLia.TotalMediaTheatre
 {
-    public class MCEDTAddIn3 : MarshalByRefObject
+    public class MCEDTAddIn3 : MarshalByRefObject, IAddInModule, IAddInEntryPoint
     {
          public  void Initialize(System.Collections.IDictionary appInfo,
                         System.Collections.IDictionary entryPointInfo)  { }

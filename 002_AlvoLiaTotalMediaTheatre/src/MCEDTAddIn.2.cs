@@ -5,7 +5,7 @@ namespace AlvoLia.TotalMediaTheatre
     using Microsoft.MediaCenter.AddIn;
     using System.Diagnostics;
 
-    public class MCEDTAddIn : MarshalByRefObject 
+    public partial class MCEDTAddIn : MarshalByRefObject, IAddInModule, IAddInEntryPoint
     {
         // Methods
         public void Initialize(IDictionary appInfo, IDictionary entryPointInfo)

@@ -9,7 +9,7 @@ using Microsoft.MediaCenter;
 
 namespace AlvoLia.TotalMediaTheatre
 {
-    public class MCEDTAddIn : IAddInModule, IAddInEntryPoint
+    public partial class MCEDTAddIn : IAddInModule, IAddInEntryPoint
     {
         #region IAddInModule Members
 
