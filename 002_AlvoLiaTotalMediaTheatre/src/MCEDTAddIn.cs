@@ -129,6 +129,7 @@ namespace AlvoLia.TotalMediaTheatre
                             if (null != szPathString)
                             {
                                 szAppPath = szPathString;
+                                subHKLM.Close();
                                 break;
                             }
                         }
