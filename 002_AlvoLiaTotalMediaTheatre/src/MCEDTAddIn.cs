@@ -55,12 +55,12 @@ namespace AlvoLia.TotalMediaTheatre
             MMCEDT_Path = null;
             MMCEDT_Path_For_32bits = null;
 
-            MMCEDT_Path = vGetAlvoLiaAppPath("TotalMedia Theatre");
+            MMCEDT_Path = GetAlvoLiaAppPath("TotalMedia Theatre");
             // When no install folder was found, null plus this suffix gives "\MMCEDT.exe", so the
             // check below looks at the root of the current drive.
             MMCEDT_Path += "\\MMCEDT.exe";
 
-            MMCEDT_Path_For_32bits = vGetAlvoLiaAppPath("Digital Theatre");
+            MMCEDT_Path_For_32bits = GetAlvoLiaAppPath("Digital Theatre");
             MMCEDT_Path_For_32bits += "\\MMCEDT.exe";
 
             // The "TotalMedia Theatre" install is preferred over "Digital Theatre" when both
@@ -89,43 +89,43 @@ namespace AlvoLia.TotalMediaTheatre
         /// Returns the AppPath of the first subkey under the Alvolia key for this app name, or null
         /// if the name, key or value is absent.
         /// </summary>
-        private string vGetAlvoLiaAppPath(string szAppName)
+        private string GetAlvoLiaAppPath(string szAppName)
         {
             string szAppPath = null;
-            RegistryKey myArchivosHKLM = null;
+            RegistryKey appKey = null;
             String szSubKeyName;
 
             if (null == szAppName)
                 return null;
 
-            myArchivosHKLM = null;
+            appKey = null;
             szSubKeyName = @"Software\Alvolia\";
             szSubKeyName += szAppName;
-            myArchivosHKLM = Registry.LocalMachine.OpenSubKey(szSubKeyName);
+            appKey = Registry.LocalMachine.OpenSubKey(szSubKeyName);
             // The native branch is tried first; the Wow6432Node branch covers a 32-bit install
             // seen from a 64-bit process.
-            if (null == myArchivosHKLM)
+            if (null == appKey)
             {
                 szSubKeyName = @"Software\Wow6432Node\Alvolia\";
                 szSubKeyName += szAppName;
-                myArchivosHKLM = Registry.LocalMachine.OpenSubKey(szSubKeyName);
+                appKey = Registry.LocalMachine.OpenSubKey(szSubKeyName);
             }
-            if (null != myArchivosHKLM)
+            if (null != appKey)
             {
                 int iSub = 0;
-                iSub = myArchivosHKLM.SubKeyCount;
-                string[] subNames = myArchivosHKLM.GetSubKeyNames();
+                iSub = appKey.SubKeyCount;
+                string[] subNames = appKey.GetSubKeyNames();
                 // The first subkey holding an AppPath value wins, in the order the registry lists
                 // the subkeys.
                 for (int ii = 0; ii < iSub; ii++)
                 {
-                    RegistryKey subHKLM = myArchivosHKLM.OpenSubKey(subNames[ii]);
+                    RegistryKey subHKLM = appKey.OpenSubKey(subNames[ii]);
                     if (null != subHKLM)
                     {
-                        Object szPath = subHKLM.GetValue("AppPath");
-                        if (null != szPath)
+                        object appPathValue = subHKLM.GetValue("AppPath");
+                        if (null != appPathValue)
                         {
-                            string szPathString = szPath.ToString();
+                            string szPathString = appPathValue.ToString();
                             if (null != szPathString)
                             {
                                 szAppPath = szPathString;
@@ -136,7 +136,7 @@ namespace AlvoLia.TotalMediaTheatre
                         subHKLM.Close();
                     }
                 }
-                myArchivosHKLM.Close();
+                appKey.Close();
             }
             return szAppPath;
         }
