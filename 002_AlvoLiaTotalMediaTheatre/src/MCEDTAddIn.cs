@@ -52,9 +52,6 @@ namespace AlvoLia.TotalMediaTheatre
                 }
             }
 
-            MMCEDT_Path = null;
-            MMCEDT_Path_For_32bits = null;
-
             MMCEDT_Path = GetAlvoLiaAppPath("TotalMedia Theatre");
             // When no install folder was found, null plus this suffix gives "\MMCEDT.exe", so the
             // check below looks at the root of the current drive.
@@ -98,7 +95,6 @@ namespace AlvoLia.TotalMediaTheatre
             if (null == szAppName)
                 return null;
 
-            appKey = null;
             szSubKeyName = @"Software\Alvolia\";
             szSubKeyName += szAppName;
             appKey = Registry.LocalMachine.OpenSubKey(szSubKeyName);
